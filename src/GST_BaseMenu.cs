@@ -18,11 +18,14 @@ public class GST_BaseMenu : IgnoreTimeScale
 
     protected void CreateUICamera()
     {
-        // Creates the root only when none is tagged yet. If one exists, goRoot stays the prefab
-        // field, so the root lookup below reads the prefab.
+        // Creates the root only when none is tagged yet; if one exists, goRoot becomes that root.
         if(GameObject.FindGameObjectWithTag("GUIRoot") == null)
         {
             goRoot = Instantiate(goRoot) as GameObject;
+        }
+        else
+        {
+            goRoot = GameObject.FindGameObjectWithTag("GUIRoot");
         }
 
         // The GUI root survives scene loads so menus share one camera.

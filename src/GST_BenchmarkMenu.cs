@@ -14,5 +14,16 @@ public class GST_BenchmarkMenu : GST_BaseMenu
         CreateAtlases(scrptRoot);
         scrptGUILoading = scrptGUILoadingPrefab.CreateGUI(scrptGUILoading) as GUI_Loading;
         scrptGUILoading.InitGUI(camCameraGui, false, 0, scrptRoot);
+        scrptGUILoading.ShowGUI();
+        scrptGUILoading.StartLoading();
+        GetComponent<GST_Benchmark>().StartBenchmark(BenchmarkEnded, Camera.main);
+    }
+
+    /// <summary>
+    /// The loading screen hides once the quality level is known.
+    /// </summary>
+    private void BenchmarkEnded(bool _bSuccess)
+    {
+        scrptGUILoading.HideGUI();
     }
 }

@@ -116,16 +116,16 @@ public class GUI_HUD : GUI_Base
     #endregion
 
     /// <summary>
-    /// Both the hide and the show toggle the boost icon anchor, not goBtnPause.
+    /// Both the hide and the show toggle goBtnPause.
     /// </summary>
     public void HideButtonPause()
     {
-        NGUITools.SetActive(goAnchorIconBoost, false);
+        NGUITools.SetActive(goBtnPause, false);
     }
 
     public void ShowButtonPause()
     {
-        NGUITools.SetActive(goAnchorIconBoost, true);
+        NGUITools.SetActive(goBtnPause, true);
     }
 
     /// <summary>

@@ -52,6 +52,7 @@ public class GUI_Home : GUI_Base
 	{
 	    if( !m_ShareManager.IsConnectedToFacebook())
 	    {
+	        m_ShareManager.evtFacebookShare += OnShareResponse;
 	        m_ShareManager.FacebookConnect();
 	        m_FacebookConnectButton.SetActive(false);
 	    }
