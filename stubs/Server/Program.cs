@@ -1,0 +1,210 @@
+// Stand-in for the game's web service: POST /webservice/{action}, users, sessions, plays and scores kept in memory.
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+
+namespace GameServer
+{
+    public class User
+    {
+        public int iId;
+        public string sName, sEmail, sPassword;
+        public int iBillz, iNonos, iBestScore, iBestDistance, iBestBillz;
+        public bool bShared;
+        public List<string> lBoosts = new List<string>();
+    }
+
+    /// <summary>The service's state and its answer to each action.</summary>
+    public class GameService
+    {
+        public const int iShareReward = 50;
+        public static readonly Dictionary<string, int> dCatalogue = new Dictionary<string, int> { { "billz_x2", 100 }, { "nonos_x2", 150 } };
+        private readonly string sKey;
+        private readonly List<User> lUsers = new List<User>();
+        private readonly Dictionary<string, User> dSessions = new Dictionary<string, User>();
+        private readonly Dictionary<string, User> dPlays = new Dictionary<string, User>();
+
+        public GameService(string _sKey)
+        {
+            sKey = _sKey;
+        }
+
+        public static JsonObject Error(string _sType, params string[] _tFields)
+        {
+            return new JsonObject { ["status"] = "error", ["error"] = new JsonObject { ["type"] = _sType, ["infos"] = new JsonObject { ["errors"] = new JsonArray(_tFields.Select(f => (JsonNode)f).ToArray()) } } };
+        }
+
+        private static JsonObject Success(JsonObject _data)
+        {
+            return new JsonObject { ["status"] = "success", ["data"] = _data };
+        }
+
+        private static string Field(JsonObject _body, string _sName)
+        {
+            return _body[_sName]?.ToString() ?? string.Empty;
+        }
+
+        private static int IntField(JsonObject _body, string _sName)
+        {
+            return int.TryParse(Field(_body, _sName), out int i) ? i : 0;
+        }
+
+        private static JsonArray Catalogue()
+        {
+            return new JsonArray(dCatalogue.Select(kv => (JsonNode)new JsonObject { ["id"] = kv.Key, ["price"] = kv.Value }).ToArray());
+        }
+
+        private static JsonObject UserData(User _user)
+        {
+            return new JsonObject
+            {
+                ["name"] = _user.sName, ["billz"] = _user.iBillz, ["nonos"] = _user.iNonos,
+                ["boosts"] = new JsonArray(_user.lBoosts.Select(b => (JsonNode)b).ToArray()),
+                ["user_achievements"] = new JsonArray(), ["pack"] = Catalogue()
+            };
+        }
+
+        private JsonObject SignedIn(User _user)
+        {
+            string sToken = Guid.NewGuid().ToString("N");
+            dSessions[sToken] = _user;
+            return Success(new JsonObject { ["token"] = sToken, ["game_achievements"] = new JsonArray(), ["user_data"] = UserData(_user) });
+        }
+
+        /// <summary>Rows {pseudo, score, rank} of the players who have played, best first.</summary>
+        private List<JsonObject> Ranking(string _sType)
+        {
+            Func<User, int> value = _sType == "distance" ? u => u.iBestDistance : _sType == "billz" ? u => u.iBestBillz : u => u.iBestScore;
+            return lUsers.Where(u => value(u) > 0).OrderByDescending(value).ThenBy(u => u.sName)
+                .Select((u, i) => new JsonObject { ["pseudo"] = u.sName, ["score"] = value(u), ["rank"] = i + 1 }).ToList();
+        }
+
+        private JsonObject Highscore(string _sType, User _user)
+        {
+            List<JsonObject> lRanking = Ranking(_sType);
+            int iOwn = _user == null ? -1 : lRanking.FindIndex(r => r["pseudo"].ToString() == _user.sName);
+            IEnumerable<JsonObject> others = iOwn < 0 ? Enumerable.Empty<JsonObject>() : lRanking.Skip(Math.Max(0, iOwn - 2)).Take(5);
+            return Success(new JsonObject
+            {
+                ["highscore"] = new JsonArray(lRanking.Take(10).Select(r => (JsonNode)r.DeepClone()).ToArray()),
+                ["highscore_others"] = new JsonArray(others.Select(r => (JsonNode)r.DeepClone()).ToArray())
+            });
+        }
+
+        public JsonObject Handle(string _sAction, string _sKey, string _sSession, JsonObject _body)
+        {
+            lock (this)
+            {
+                if (_sKey != sKey) return Error("SecurityError", "key");
+                switch (_sAction)
+                {
+                    case "SignUpAction": return SignUp(_body);
+                    case "SignInAction":
+                        User user = lUsers.Find(u => (u.sName == Field(_body, "login") || u.sEmail == Field(_body, "login")) && u.sPassword == Field(_body, "password"));
+                        return user == null ? Error("AuthenticationError", "login") : SignedIn(user);
+                    case "AltSignInAction":
+                        User altUser = lUsers.Find(u => u.iId.ToString() == Field(_body, "id"));
+                        return altUser == null ? Error("AuthenticationError", "id") : SignedIn(altUser);
+                    case "HighscoreHsAction": return Highscore(Field(_body, "type"), null);
+                    case "GetPackAction": return Success(new JsonObject { ["pack"] = Catalogue() });
+                    case "GetStateServerAction": return Success(new JsonObject { ["state"] = "ok", ["players"] = lUsers.Count });
+                    case "TournamentAction": return Success(new JsonObject { ["tournament"] = Highscore("score", null)["data"]["highscore"].DeepClone() });
+                }
+                if (!dSessions.TryGetValue(_sSession ?? string.Empty, out User player)) return Error("SecurityError", "session");
+                return Session(_sAction, player, _body);
+            }
+        }
+
+        private JsonObject SignUp(JsonObject _body)
+        {
+            List<string> lErrors = new List<string>();
+            if (Field(_body, "name").Length < 3 || lUsers.Any(u => u.sName == Field(_body, "name"))) lErrors.Add("name");
+            if (Field(_body, "email") == string.Empty || lUsers.Any(u => u.sEmail == Field(_body, "email"))) lErrors.Add("email");
+            if (Field(_body, "password").Length < 6 || Field(_body, "password") != Field(_body, "password_confirmation")) lErrors.Add("password");
+            if (!DateTime.TryParse(Field(_body, "date_of_birth(1i)") + "-" + Field(_body, "date_of_birth(2i)") + "-" + Field(_body, "date_of_birth(3i)"), out DateTime date) || date > DateTime.Now)
+            {
+                lErrors.Add("date_of_birth");
+            }
+            if (lErrors.Count > 0) return Error("ValidationError", lErrors.ToArray());
+            User user = new User { iId = lUsers.Count + 1, sName = Field(_body, "name"), sEmail = Field(_body, "email"), sPassword = Field(_body, "password") };
+            lUsers.Add(user);
+            return Success(new JsonObject { ["id"] = user.iId, ["name"] = user.sName });
+        }
+
+        private JsonObject Session(string _sAction, User _user, JsonObject _body)
+        {
+            string sItem = Field(_body, "item");
+            switch (_sAction)
+            {
+                case "StartGameAction":
+                    string sPlayId = Guid.NewGuid().ToString("N");
+                    dPlays[sPlayId] = _user;
+                    return Success(new JsonObject { ["play_id"] = sPlayId });
+                case "EndGameAction":
+                    if (!dPlays.Remove(Field(_body, "play_id"), out User playUser) || playUser != _user) return Error("GameError", "play_id");
+                    _user.iBillz += IntField(_body, "_iNbCoins");
+                    _user.iNonos += IntField(_body, "_iNbNonos");
+                    _user.iBestScore = Math.Max(_user.iBestScore, IntField(_body, "_iScore"));
+                    _user.iBestDistance = Math.Max(_user.iBestDistance, IntField(_body, "_iTotalDistance"));
+                    _user.iBestBillz = Math.Max(_user.iBestBillz, IntField(_body, "_iNbCoins"));
+                    _user.lBoosts.Clear();
+                    return Success(new JsonObject { ["user_data"] = UserData(_user) });
+                case "HighscoreByScoreAction": return Highscore("score", _user);
+                case "HighscoreByDistanceAction": return Highscore("distance", _user);
+                case "HighscoreByBillzAction": return Highscore("billz", _user);
+                case "GetBillzAction": return Success(new JsonObject { ["billz"] = _user.iBillz });
+                case "BuyBoostAction":
+                    if (!dCatalogue.ContainsKey(sItem) || _user.lBoosts.Contains(sItem)) return Error("BoostError", "item");
+                    if (_user.iBillz < dCatalogue[sItem]) return Error("BoostError", "billz");
+                    _user.iBillz -= dCatalogue[sItem];
+                    _user.lBoosts.Add(sItem);
+                    return Success(new JsonObject { ["billz"] = _user.iBillz, ["user_data"] = UserData(_user) });
+                case "RemoveBoostAction":
+                    if (!_user.lBoosts.Remove(sItem)) return Error("BoostError", "item");
+                    _user.iBillz += dCatalogue[sItem];
+                    return Success(new JsonObject { ["billz"] = _user.iBillz, ["user_data"] = UserData(_user) });
+                case "HasAlreadyShareAction":
+                    bool bAlreadyShared = _user.bShared;
+                    if (!bAlreadyShared) _user.iBillz += iShareReward;
+                    _user.bShared = true;
+                    return Success(new JsonObject { ["billz"] = _user.iBillz, ["already_shared"] = bAlreadyShared });
+            }
+            return Error("ActionError", "action");
+        }
+    }
+
+    public static class Program
+    {
+        /// <summary>Builds the app on the given address; the key is the one the game sends.</summary>
+        public static WebApplication Build(string[] _tArgs)
+        {
+            WebApplicationBuilder builder = WebApplication.CreateBuilder(_tArgs);
+            builder.Logging.ClearProviders();
+            if (builder.Configuration["urls"] == null) builder.WebHost.UseUrls("http://127.0.0.1:8090");
+            GameService service = new GameService(builder.Configuration["key"] ?? "YOUR_WEBSERVICE_KEY");
+            WebApplication app = builder.Build();
+            app.MapPost("/webservice/{action}", async (string action, HttpRequest request) =>
+            {
+                JsonObject body;
+                try
+                {
+                    body = JsonNode.Parse(await new StreamReader(request.Body).ReadToEndAsync()) as JsonObject ?? new JsonObject();
+                }
+                catch (System.Text.Json.JsonException)
+                {
+                    return Results.Text(GameService.Error("RequestError", "json").ToJsonString(), "application/json");
+                }
+                JsonObject reply = service.Handle(action, request.Headers["X-Webservice-Key"], request.Headers["X-Session"], body);
+                return Results.Text(reply.ToJsonString(), "application/json");
+            });
+            return app;
+        }
+
+        public static void Main(string[] _tArgs)
+        {
+            WebApplication app = Build(_tArgs);
+            app.Start();
+            Console.WriteLine("Game service stand-in listening on " + string.Join(", ", app.Urls));
+            app.WaitForShutdown();
+        }
+    }
+}
