@@ -221,6 +221,7 @@ public class AI_SplineFollower : MonoBehaviour
 
     void Follow()
     {
+        CheatDetection();
         // Movement stops for good once bIsCheating is set, and while paused.
         if (!bIsCheating && scrptCurSpline != null && Time.timeScale != 0)
         {

@@ -42,15 +42,13 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (GameObject go in GameObject.lAll.ToArray())
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.lComponents)
-                {
-                    if (c is T t) return t;
-                }
-            }
-            return null;
+            return FindObjectsOfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>The components of that type on active objects.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return GameObject.lAll.Where(go => go.activeInHierarchy).SelectMany(go => go.lComponents.OfType<T>()).ToArray();
         }
     }
 
@@ -128,6 +126,12 @@ namespace UnityEngine
             {
                 Debug.LogError("SendMessage " + _sMethod + " has no receiver on " + name);
             }
+        }
+
+        /// <summary>The active object of that name.</summary>
+        public static GameObject Find(string _sName)
+        {
+            return lAll.FirstOrDefault(go => go.name == _sName && go.activeInHierarchy);
         }
 
         public static GameObject FindGameObjectWithTag(string _sTag)
