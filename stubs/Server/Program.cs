@@ -17,7 +17,7 @@ namespace GameServer
     public class GameService
     {
         public const int iShareReward = 50;
-        public static readonly Dictionary<string, int> dCatalogue = new Dictionary<string, int> { { "billz_x2", 100 }, { "nonos_x2", 150 } };
+        public static readonly Dictionary<string, int> dCatalogue = new Dictionary<string, int> { { "billz_x2", 50 }, { "nonos_x2", 60 } };
         private readonly string sKey;
         private readonly List<User> lUsers = new List<User>();
         private readonly Dictionary<string, User> dSessions = new Dictionary<string, User>();
