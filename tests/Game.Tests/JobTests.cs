@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 using Facebook.Unity;
 using GoogleMobileAds.Api;
@@ -199,6 +200,112 @@ namespace Game.Tests
             Assert.True(AskJson(go => Network.GetTournamentData(go, "OnReply"))["data"]["tournament"].Count > 0);
             Assert.Equal(170, (int)AskJson(go => Network.GameSharedOnFacebook(go, "OnReply", "1"))["data"]["billz"]);
             Assert.Equal(170, (int)AskJson(go => Network.GameSharedOnFacebook(go, "OnReply", "1"))["data"]["billz"]);
+        }
+        [Fact]
+        public void FacebookConnect_AfterARun_LogsIn_SharesTheRun_AndTheShareEventReachesHome()
+        {
+            ToHome();
+            StartRun();
+            Until(() => GameManager.state == AdditionnalCollection.eGameState.EndGame, 200);
+            GST_ShareManager scrptShare = GST_StaticFunctions.GetShareManager();
+            Send("m_FacebookConnectButton", "OnClick");
+            Assert.Null(Named("m_FacebookConnectButton"));
+            Assert.NotNull(Field(scrptShare, "evtFacebookShare"));
+            Until(() => Field(scrptShare, "evtFacebookShare") == null, 1);
+            Assert.True(FB.IsLoggedIn);
+        }
+
+        [Fact]
+        public void BoostsHeldOnTheServer_ShowInTheNextRun_DoubleTheCoins_CountOnceUsed_AndAreGoneAfter()
+        {
+            var account = NewAccount();
+            string sPlayId = Api("StartGameAction", "{}", account.sToken)["data"]["play_id"].ToString();
+            Api("EndGameAction", "{\"play_id\":\"" + sPlayId + "\",\"_iNbCoins\":\"100\"}", account.sToken);
+            Api("BuyBoostAction", "{\"item\":\"billz_x2\"}", account.sToken);
+            ToHome();
+            WebSignIn(account.sId);
+            StartRun();
+            Assert.Equal("boost_billz", Get<UISprite>("sprtBillz").spriteName);
+            GameManager.AddBonus(new GameObject("coin").AddComponent<AI_Bonus>());
+            Assert.Equal("X2", Get<UILabel>("lblCoins").text);
+            Send("BoostIcone", "OnClick");
+            Send("BoostIcone", "OnClick");
+            Assert.Equal(1, Field(GameManager, "iNbUsedBoost"));
+
+            Until(() => GameManager.state == AdditionnalCollection.eGameState.EndGame, 200);
+            Assert.Empty(Data.GetAllBoughtBoost());
+            Until(() => EncryptedPlayerPrefs.GetInt("iBillz") > 50, 10, true);
+            Assert.Equal(0, Api("SignInAction", "{\"login\":\"" + account.sName + "\",\"password\":\"secret1\"}")["data"]["user_data"]["boosts"].Count);
+        }
+
+        [Fact]
+        public void Interstitial_IsShownOnceLoaded_AndEndsWhenClosedOrWhenItFailsToLoad()
+        {
+            Launch();
+            int iEnded = 0;
+            EncryptedPlayerPrefs.SetInt("ShowInterstitialLaunchPage", 1);
+            Assert.True(InterstitialManager.Instance.ShowInterstitial(InterstitialManager.Location.LaunchPage, () => iEnded++));
+            Frames(0.02f);
+            Assert.Equal(0, iEnded);
+            Frames(0.02f);
+            Assert.Equal(1, iEnded);
+
+            InterstitialAd.bFailLoads = true;
+            InterstitialManager.Instance.ShowInterstitial(InterstitialManager.Location.LaunchPage, null);
+            Frames(0.05f);
+            Assert.Equal(2, iEnded);
+        }
+
+        [Fact]
+        public void CheatDetection_StopsTheRunner_WhenGameTimeRunsAheadOfTheClock()
+        {
+            ToHome();
+            StartRun();
+            AI_SplineFollower scrptFollower = GST_StaticFunctions.GetVariableStore().scrptPlayer.GetComponent<AI_SplineFollower>();
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!(bool)Field(scrptFollower, "bIsCheating") && sw.Elapsed.TotalSeconds < 15)
+            {
+                PlayerLoop.Step();
+                Thread.Sleep(8);
+            }
+            int iDistance = GameManager.GetTotalDistance();
+            Frames(1);
+            Assert.Equal(iDistance, GameManager.GetTotalDistance());
+            Assert.Equal(AdditionnalCollection.eGameState.Play, GameManager.state);
+        }
+
+        [Fact]
+        public void FadeToBlack_GoesIn_Stays_GoesOut_AndDestroysItself()
+        {
+            ToHome();
+            UnityEngine.Object.FindObjectOfType<GST_InGameMenu>().FadeToBlack(0.5f, 0.5f, 0.5f);
+            UISprite sprtOverlay = Get<UISprite>("sprtOverlay");
+            Frames(0.25f);
+            Assert.Equal(0.5f, sprtOverlay.color.a, 1);
+            Frames(0.5f);
+            Assert.Equal(1f, sprtOverlay.color.a, 1);
+            Frames(0.5f);
+            Assert.Equal(0.5f, sprtOverlay.color.a, 1);
+            Frames(0.3f);
+            Assert.Null(Named("FadeToBlack"));
+        }
+
+        [Fact]
+        public void TutorialLastStep_EndsTheTutorial_AndGivesThePlayerBackToTheIntro()
+        {
+            ToHome();
+            StartRun();
+            PlayerPrefs.SetInt("bNeedTutorial", 1);
+            GST_StaticFunctions.GetVariableStore().scrptInGameMenu.HideButtonPause();
+            GameObject goStep = new GameObject("Step");
+            goStep.transform.position = GST_StaticFunctions.GetVariableStore().scrptPlayer.transform.position;
+            goStep.AddComponent<BoxCollider>().isTrigger = true;
+            goStep.AddComponent<AI_TutorialStep>().tutorialStep = AdditionnalCollection.eTutorialStep.End;
+            Frames(0.05f);
+            Assert.Equal(0, PlayerPrefs.GetInt("bNeedTutorial", 1));
+            Assert.NotNull(Named("goBtnPause"));
+            Frames(1.1f);
+            Assert.Equal(AdditionnalCollection.eGameState.Intro, GameManager.state);
         }
     }
 }
