@@ -61,6 +61,7 @@ namespace Game.Tests
             Until(() => GameManager.state == AdditionnalCollection.eGameState.EndGame, 200);
             Assert.True(scrptPlayer.GetComponent<AI_SplineFollower>().fSpeed > 20 * 0.8f + 0.5f);
             Assert.NotEqual("X0", Get<UILabel>("lblCoins").text);
+            Assert.Null(Named("goBtnPause"));
             Assert.NotNull(Named("Home"));
 
             Send("m_RunButton", "OnClick");
