@@ -112,9 +112,7 @@ namespace Game.Tests
         [Fact]
         public void HighScores_ComeFromTheServer_WithTheOwnRowAndSeparator_AndAnErrorGoesBackToHome2()
         {
-            var account = NewAccount();
-            string sPlayId = Api("StartGameAction", "{}", account.sToken)["data"]["play_id"].ToString();
-            Api("EndGameAction", "{\"play_id\":\"" + sPlayId + "\",\"_iScore\":\"900000\"}", account.sToken);
+            var account = NewAccount("\"_iScore\":\"900000\"");
             ToHome();
             WebSignIn(account.sId);
             Send("Home", "OnBtnNextPageClicked");
@@ -219,9 +217,7 @@ namespace Game.Tests
         [Fact]
         public void BoostsHeldOnTheServer_ShowInTheNextRun_DoubleTheCoins_CountOnceUsed_AndAreGoneAfter()
         {
-            var account = NewAccount();
-            string sPlayId = Api("StartGameAction", "{}", account.sToken)["data"]["play_id"].ToString();
-            Api("EndGameAction", "{\"play_id\":\"" + sPlayId + "\",\"_iNbCoins\":\"100\"}", account.sToken);
+            var account = NewAccount("\"_iNbCoins\":\"100\"");
             Api("BuyBoostAction", "{\"item\":\"billz_x2\"}", account.sToken);
             ToHome();
             WebSignIn(account.sId);

@@ -112,12 +112,17 @@ namespace Game.Tests
             return JsonMapper.ToObject(client.Send(request).Content.ReadAsStringAsync().Result);
         }
 
-        /// <summary>A new account on the server; returns its id and a session token.</summary>
-        public static (string sId, string sToken, string sName) NewAccount()
+        /// <summary>A new account on the server, with one game played when its results are given; returns its id and a session token.</summary>
+        public static (string sId, string sToken, string sName) NewAccount(string _sResults = null)
         {
             string sName = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string sId = Api("SignUpAction", "{\"name\":\"" + sName + "\",\"email\":\"" + sName + "@example.fr\",\"password\":\"secret1\",\"password_confirmation\":\"secret1\",\"date_of_birth(1i)\":\"1990\",\"date_of_birth(2i)\":\"5\",\"date_of_birth(3i)\":\"3\"}")["data"]["id"].ToString();
             string sToken = Api("SignInAction", "{\"login\":\"" + sName + "\",\"password\":\"secret1\"}")["data"]["token"].ToString();
+            if (_sResults != null)
+            {
+                string sPlayId = Api("StartGameAction", "{}", sToken)["data"]["play_id"].ToString();
+                Api("EndGameAction", "{\"play_id\":\"" + sPlayId + "\"," + _sResults + "}", sToken);
+            }
             return (sId, sToken, sName);
         }
 
