@@ -12,7 +12,6 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -101,13 +100,9 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Abs(float _f) { return Math.Abs(_f); }
-        public static int Abs(int _i) { return Math.Abs(_i); }
         public static float Clamp(float _f, float _min, float _max) { return _f < _min ? _min : _f > _max ? _max : _f; }
         public static int Clamp(int _i, int _min, int _max) { return _i < _min ? _min : _i > _max ? _max : _i; }
         public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
-        public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp(_t, 0, 1); }
-        public static float Max(float _a, float _b) { return Math.Max(_a, _b); }
-        public static float Min(float _a, float _b) { return Math.Min(_a, _b); }
     }
 
     public static class Random
@@ -131,7 +126,6 @@ namespace UnityEngine
         public Color(float _r, float _g, float _b, float _a) { r = _r; g = _g; b = _b; a = _a; }
 
         public static Color white { get { return new Color(1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0); } }
 
         public override string ToString() { return string.Format("RGBA({0:0.00}, {1:0.00}, {2:0.00}, {3:0.00})", r, g, b, a); }
     }

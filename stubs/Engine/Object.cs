@@ -59,8 +59,6 @@ namespace UnityEngine
         internal bool bActiveSelf = true;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string _sName)
         {
             name = _sName;
@@ -71,7 +69,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)lComponents[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return bActiveSelf; } }
 
         public bool activeInHierarchy
@@ -146,7 +143,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return goOwner; } }
         public Transform transform { get { return goOwner.transform; } }
-        public string tag { get { return goOwner.tag; } set { goOwner.tag = value; } }
         public override string name { get { return goOwner.name; } set { goOwner.name = value; } }
 
         public T GetComponent<T>() where T : class
@@ -227,11 +223,6 @@ namespace UnityEngine
         public void CancelInvoke()
         {
             PlayerLoop.lInvokes.RemoveAll(i => i.owner == this);
-        }
-
-        public static void print(object _message)
-        {
-            Debug.Log(_message);
         }
     }
 

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
-    public enum KeyCode { None, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, Space, Return }
+    public enum KeyCode { None, Escape, LeftArrow, RightArrow }
 
     public static class Time
     {
@@ -21,14 +21,12 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)swClock.Elapsed.TotalSeconds; } }
 
         internal static void Advance()
         {
             deltaTime = timeScale / captureFramerate;
             time += deltaTime;
-            frameCount++;
         }
 
         internal static void Reset()
@@ -37,7 +35,6 @@ namespace UnityEngine
             captureFramerate = 60;
             deltaTime = 0;
             time = 0;
-            frameCount = 0;
         }
     }
 
