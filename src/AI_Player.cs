@@ -27,7 +27,6 @@ public class AI_Player : MonoBehaviour
 
     public void ReInitPlayer(string _sSpawnerTag)
     {
-        CancelInvoke();
         scrptFollower.Init(_sSpawnerTag);
     }
 

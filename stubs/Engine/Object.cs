@@ -219,11 +219,6 @@ namespace UnityEngine
         {
             PlayerLoop.lInvokes.Add(new PlayerLoop.Invocation { owner = this, sMethod = _sMethod, fTime = Time.time + _fSeconds });
         }
-
-        public void CancelInvoke()
-        {
-            PlayerLoop.lInvokes.RemoveAll(i => i.owner == this);
-        }
     }
 
     /// <summary>Copies a GameObject hierarchy with its components, as Instantiate does.</summary>
