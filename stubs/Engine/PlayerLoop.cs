@@ -41,7 +41,7 @@ namespace UnityEngine
             lock (lLater) { tLater = lLater.ToArray(); lLater.Clear(); }
             foreach (Action a in tLater) Guard(a);
 
-            MonoBehaviour[] tBehaviours = Behaviours();
+            MonoBehaviour[] tBehaviours = Object.FindObjectsOfType<MonoBehaviour>();
             foreach (MonoBehaviour b in tBehaviours.Where(b => !b.bStarted))
             {
                 if (!Runs(b)) continue;
@@ -80,11 +80,6 @@ namespace UnityEngine
             Application.bQuitRequested = false;
         }
 
-        private static MonoBehaviour[] Behaviours()
-        {
-            return GameObject.lAll.Where(go => go.activeInHierarchy).SelectMany(go => go.lComponents.OfType<MonoBehaviour>()).ToArray();
-        }
-
         private static bool Runs(MonoBehaviour _b)
         {
             return _b.bAwoken && !_b.bDestroyed && _b.enabled && _b.gameObject.activeInHierarchy;
@@ -115,7 +110,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in _go.lComponents.OfType<MonoBehaviour>().ToArray())
             {
-                foreach (Coroutine co in lCoroutines.Where(c => c.owner == b)) co.bDone = true;
+                b.StopAllCoroutines();
                 if (b.bAwoken && b.enabled) Call(b, "OnDisable", null, false);
             }
             foreach (Transform child in _go.transform)
@@ -214,8 +209,7 @@ namespace UnityEngine
 
         private static void CheckTriggers()
         {
-            List<Collider> lColliders = GameObject.lAll.Where(go => go.activeInHierarchy)
-                .SelectMany(go => go.lComponents.OfType<Collider>()).Where(c => c.enabled && !c.bDestroyed).ToList();
+            List<Collider> lColliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToList();
             Bounds[] tBounds = lColliders.Select(c => c.WorldBounds()).ToArray();
             HashSet<(Collider, Collider)> hsNow = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < lColliders.Count; i++)
