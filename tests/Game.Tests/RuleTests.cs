@@ -101,19 +101,18 @@ namespace Game.Tests
             scrptGame.AddBonus(Bonus(0, AdditionnalCollection.eBonusType.Coins));
             Assert.Equal(0, Field(scrptGame, "iCurBonusSoundIndice"));
 
-            scrptGame.GetType().GetField("fSin1", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(scrptGame, 10f);
+            SetField(scrptGame, "fSin1", 10f);
             scrptGame.AddBonus(Bonus(1, AdditionnalCollection.eBonusType.Coins));
             Assert.Equal("X1", lblCoins.text);
             scrptGame.AddBonus(Bonus(2, AdditionnalCollection.eBonusType.Nonos));
             scrptGame.AddBonus(Bonus(2, AdditionnalCollection.eBonusType.Nonos));
-            scrptGame.GetType().GetField("fUp1", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(scrptGame, 0f);
+            SetField(scrptGame, "fUp1", 0f);
             scrptGame.AddBonus(Bonus(1, AdditionnalCollection.eBonusType.Nonos));
             Assert.Equal(1, Field(scrptGame, "iNbNonos"));
 
-            foreach ((string sField, int iValue) in new[] { ("iNbCoins", 10), ("iNbNonos", 5), ("iTotalDistance", 1000) })
-            {
-                scrptGame.GetType().GetField(sField, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(scrptGame, iValue);
-            }
+            SetField(scrptGame, "iNbCoins", 10);
+            SetField(scrptGame, "iNbNonos", 5);
+            SetField(scrptGame, "iTotalDistance", 1000);
             Assert.Equal(109, Call(scrptGame, "ComputeScore"));
         }
 

@@ -81,6 +81,11 @@ namespace Game.Tests
             return _owner.GetType().GetField(_sField, All).GetValue(_owner);
         }
 
+        public static void SetField(object _owner, string _sField, object _value)
+        {
+            _owner.GetType().GetField(_sField, All).SetValue(_owner, _value);
+        }
+
         public static object Call(object _owner, string _sMethod, params object[] _tArgs)
         {
             return _owner.GetType().GetMethod(_sMethod, All, _tArgs.Select(a => a.GetType()).ToArray()).Invoke(_owner, _tArgs);
