@@ -124,11 +124,11 @@ public class GST_ShareManager : MonoBehaviour {
     {
         if (_result.Error != null && _result.Error != string.Empty) {
             Debug.Log("Error on FB OpenGraph : " + _result.Error);
-            evtFacebookShare("Error on FB OpenGraph : " + _result.Error);
+            evtFacebookShare("error");
         }
         else {
             Debug.Log("FBGraphSent");
-            evtFacebookShare(string.Empty);
+            evtFacebookShare(_result.ResultDictionary["id"].ToString());
         }
     }
 

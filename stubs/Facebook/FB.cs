@@ -22,11 +22,13 @@ namespace Facebook.Unity
 
     public interface IGraphResult : IResult
     {
+        IDictionary<string, object> ResultDictionary { get; }
     }
 
     internal class Result : ILoginResult, IGraphResult
     {
         public string Error { get { return null; } }
+        public IDictionary<string, object> ResultDictionary { get; set; }
     }
 
     public class AccessToken
@@ -37,6 +39,7 @@ namespace Facebook.Unity
 
     public static class FB
     {
+        private static int iLastPostId;
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
@@ -67,11 +70,12 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        /// <summary>Prints the call and its parameters; answers with no error on the next frame.</summary>
+        /// <summary>Prints the call and its parameters; answers on the next frame with no error and the new post's id.</summary>
         public static void API(string _sQuery, HttpMethod _method, FacebookDelegate<IGraphResult> _callback, IDictionary<string, string> _dFormData = null)
         {
             Console.WriteLine("FB.API " + _method + " " + _sQuery + " " + string.Join(" ", (_dFormData ?? new Dictionary<string, string>()).Select(kv => kv.Key + "=" + kv.Value)));
-            PlayerLoop.Later(() => _callback(new Result()));
+            int iPostId = ++iLastPostId;
+            PlayerLoop.Later(() => _callback(new Result { ResultDictionary = new Dictionary<string, object> { { "id", iPostId.ToString() } } }));
         }
     }
 }

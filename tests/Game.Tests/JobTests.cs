@@ -201,17 +201,31 @@ namespace Game.Tests
             Assert.Equal(170, (int)AskJson(go => Network.GameSharedOnFacebook(go, "OnReply", "1"))["data"]["billz"]);
         }
         [Fact]
-        public void FacebookConnect_AfterARun_LogsIn_SharesTheRun_AndTheShareEventReachesHome()
+        public void FacebookConnect_AfterARun_LogsIn_SharesTheRun_AndTheServerRewardsTheFirstShareOnly()
         {
+            var account = NewAccount();
             ToHome();
+            WebSignIn(account.sId);
             StartRun();
             Until(() => GameManager.state == AdditionnalCollection.eGameState.EndGame, 200);
+            int iRewarded = (int)Field(GameManager, "iNbCoins") + 50;
             GST_ShareManager scrptShare = GST_StaticFunctions.GetShareManager();
-            Send("m_FacebookConnectButton", "OnClick");
-            Assert.Null(Named("m_FacebookConnectButton"));
-            Assert.NotNull(Field(scrptShare, "evtFacebookShare"));
-            Until(() => Field(scrptShare, "evtFacebookShare") == null, 1);
-            Assert.True(FB.IsLoggedIn);
+            GameObject goButton = Named("m_FacebookConnectButton");
+            void Share()
+            {
+                Send("m_FacebookConnectButton", "OnClick");
+                Assert.Null(Named("m_FacebookConnectButton"));
+                Assert.NotNull(Field(scrptShare, "evtFacebookShare"));
+                Until(() => Field(scrptShare, "evtFacebookShare") == null, 1);
+                Assert.True(FB.IsLoggedIn);
+                Until(() => !(bool)Field(Get<GUI_Home>("Home"), "bBlockedButton"), 10, true);
+                Assert.Equal(iRewarded, EncryptedPlayerPrefs.GetInt("iBillz"));
+                Assert.Equal(iRewarded, (int)Api("GetBillzAction", "{}", account.sToken)["data"]["billz"]);
+            }
+            Share();
+            FB.LogOut();
+            goButton.SetActive(true);
+            Share();
         }
 
         [Fact]
