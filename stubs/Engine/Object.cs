@@ -81,8 +81,7 @@ namespace UnityEngine
             if (_b == bActiveSelf) return;
             bool bWasActive = activeInHierarchy;
             bActiveSelf = _b;
-            if (_b && !bWasActive) PlayerLoop.Activated(this);
-            else if (!_b && bWasActive) PlayerLoop.Deactivated(this);
+            PlayerLoop.ActiveChanged(this, bWasActive);
         }
 
         public T AddComponent<T>() where T : Component
@@ -234,7 +233,7 @@ namespace UnityEngine
             {
                 if (o is Component c && !(c is Transform)) FixFields(c, dMap);
             }
-            if (goCopy.activeInHierarchy) PlayerLoop.Activated(goCopy);
+            PlayerLoop.Activated(goCopy);
             return (T)dMap[_original];
         }
 

@@ -85,6 +85,14 @@ namespace UnityEngine
             return _b.bAwoken && !_b.bDestroyed && _b.enabled && _b.gameObject.activeInHierarchy;
         }
 
+        /// <summary>Awakens or deactivates the object when a change of its own or its parent's state changed whether it is active.</summary>
+        internal static void ActiveChanged(GameObject _go, bool _bWasActive)
+        {
+            bool bActive = _go.activeInHierarchy;
+            if (bActive && !_bWasActive) Activated(_go);
+            else if (!bActive && _bWasActive) Deactivated(_go);
+        }
+
         internal static void Activated(GameObject _go)
         {
             if (!_go.activeInHierarchy) return;

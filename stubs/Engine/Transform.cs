@@ -24,9 +24,7 @@ namespace UnityEngine
                 SetParentRaw(value);
                 position = vPos;
                 rotation = qRot;
-                bool bActive = gameObject.activeInHierarchy;
-                if (bActive && !bWasActive) PlayerLoop.Activated(gameObject);
-                else if (!bActive && bWasActive) PlayerLoop.Deactivated(gameObject);
+                PlayerLoop.ActiveChanged(gameObject, bWasActive);
             }
         }
 
