@@ -102,8 +102,8 @@ public class GST_BlockPlacer : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes the first non empty malus of a combination of the current difficulty; each one covers
-    /// free cells of a lane, and a row always keeps one free lane.
+    /// Takes as many malus as the block asks from a combination of the current difficulty; each
+    /// one covers free cells of a lane, and a row always keeps one free lane.
     /// </summary>
     private void PlaceMalus(AI_Block _scrptBlock, bool[,] _tbUsed, int _iNbObstacles)
     {
@@ -111,7 +111,7 @@ public class GST_BlockPlacer : MonoBehaviour
         int iPlaced = 0;
         foreach (AI_Malus scrptMalus in tMalus)
         {
-            if (scrptMalus == null || iPlaced >= _iNbObstacles)
+            if (iPlaced >= _iNbObstacles)
             {
                 continue;
             }

@@ -39,7 +39,7 @@ public class GST_MalusStore : MonoBehaviour {
             {
                 tMalusList[idx] = new AdditionnalCollection.MalusStoreArray();
                 tMalusList[idx].iDifficulty = n;
-                tMalusList[idx].malus = new AI_Malus[iNbMalusPerDifficulty];
+                tMalusList[idx].malus = new AI_Malus[nbMalus1X1 + nbMalus2X2 + nbMalus3X3];
 
                 int c = 0;
                

@@ -99,6 +99,15 @@ public class GST_PoolManager : MonoBehaviour
 
     public AI_GameElement GetObject(int _iType)
     {
+        if (lAllListsAvailableObjects[_iType].Count == 0)
+        {
+            FillAvailableList(lAllListsAvailableObjects[_iType],
+                                Mathf.Clamp(tiNbObjectInPool[_iType] / 4, 1, tiNbObjectInPool[_iType]),
+                                tObjects[_iType],
+                                _iType,
+                                true);
+
+        }
         AI_GameElement newObj = lAllListsAvailableObjects[_iType][0];
         lAllListsAvailableObjects[_iType].Remove(newObj);
         lAllListsUnAvailableObjects[_iType].Add(newObj);

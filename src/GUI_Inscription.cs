@@ -124,9 +124,8 @@ public class GUI_Inscription : GUI_Base
         
         string inputText = inputMail.text;
     
-        // The top-level domain part must be 2 or 3 letters or digits, so a domain ending in
-        // ".info" is rejected.
-        System.Text.RegularExpressions.Regex aRegex = new System.Text.RegularExpressions.Regex(@"^([0-9a-zA-Z]([\+\-_\.][0-9a-zA-Z]+)*)+@(([0-9a-zA-Z][-\w]*[0-9a-zA-Z]*\.)+[a-zA-Z0-9]{2,3})$");
+        // The top-level domain part must be 2 or more letters or digits.
+        System.Text.RegularExpressions.Regex aRegex = new System.Text.RegularExpressions.Regex(@"^([0-9a-zA-Z]([\+\-_\.][0-9a-zA-Z]+)*)+@(([0-9a-zA-Z][-\w]*[0-9a-zA-Z]*\.)+[a-zA-Z0-9]{2,})$");
     
 	    System.Text.RegularExpressions.Match aMatch = aRegex.Match(inputText);
 	    if(!aMatch.Success)

@@ -19,7 +19,7 @@ namespace Game.Tests
             {
                 new[] { "", "bob", "secret1", "secret1", "3", "5", "1990", "REGISTER_ERROR_MAIL_MISSING" },
                 new[] { "bob@example", "bob", "secret1", "secret1", "3", "5", "1990", "REGISTER_ERROR_MAIL_INVALID" },
-                new[] { "bob@example.info", "", "", "", "", "", "", "REGISTER_ERROR_MAIL_INVALID" },
+                new[] { "bob@example.info", "", "", "", "", "", "", "REGISTER_ERROR_PSEUDO_MISSING" },
                 new[] { "bob@example.fr", "", "", "", "", "", "", "REGISTER_ERROR_PSEUDO_MISSING" },
                 new[] { "bob@example.fr", "bo", "", "", "", "", "", "REGISTER_ERROR_LOGIN_TOOSHORT" },
                 new[] { "bob@example.fr", "bob", "secret1", "", "", "", "", "REGISTER_ERROR_PASS_MISSING" },
@@ -141,7 +141,7 @@ namespace Game.Tests
             Launch();
             Frames(0.05f);
             GST_MalusStore scrptStore = Object.FindObjectOfType<GST_MalusStore>();
-            int[][] tExpected = { new[] { 4, 0, 0, 0 }, new[] { 2, 2, 0, 0 }, new[] { 1, 1, 1, 1 }, new[] { 1, 1, 2, 0 } };
+            int[][] tExpected = { new[] { 4, 0, 0, 0 }, new[] { 2, 2, 0, 0 }, new[] { 1, 1, 1, 0 }, new[] { 1, 1, 2, 0 } };
             Assert.Equal(12, scrptStore.tMalusList.Length);
             foreach (AdditionnalCollection.MalusStoreArray combination in scrptStore.tMalusList)
             {
@@ -156,7 +156,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Pool_RefillsWhenEmpty_AndGivesAnObjectFreedTwiceBackOnce()
+        public void Pool_RefillsWhenEmpty_ByTypeOrName_AndGivesAnObjectFreedTwiceBackOnce()
         {
             Launch();
             Frames(1);
@@ -168,6 +168,7 @@ namespace Game.Tests
             scrptPool.FreeObject(scrptFirst);
             Assert.Same(scrptFirst, scrptPool.GetObject(GST_PoolManager.eObjectInPool.BLOCKI));
             Assert.Equal("BLOCKI_3", scrptPool.GetObject(GST_PoolManager.eObjectInPool.BLOCKI).name);
+            Assert.Equal("BLOCKI_4", scrptPool.GetObject((int)GST_PoolManager.eObjectInPool.BLOCKI).name);
 
             for (int i = 0; i < 6; i++) scrptPool.GetObject("nono");
             Assert.Equal("nono_7", scrptPool.GetObject("nono").name);
