@@ -107,14 +107,14 @@ public class GST_NetworkManager : MonoBehaviour
         {
             //test without port
             sPort = string.Empty;
-            scrptWebService.init("http://game-backend.example" + sPort + "/webservice", "YOUR_WEBSERVICE_KEY");
+            scrptWebService.init("https://game-backend.example" + sPort + "/webservice", "YOUR_WEBSERVICE_KEY");
         }
     }
 
     public void ReInitNetwork()
     {
         bIsInit = true;
-        scrptWebService.init("http://game-backend.example" + sPort + "/webservice", "YOUR_WEBSERVICE_KEY");
+        scrptWebService.init("https://game-backend.example" + sPort + "/webservice", "YOUR_WEBSERVICE_KEY");
     }
 
     public void WebVersionAltSignIn(GameObject _objCallback, string _sCallbackName)
@@ -127,14 +127,14 @@ public class GST_NetworkManager : MonoBehaviour
     public void jsSignIn(string param)
     {
         JsonData data = JsonMapper.ToObject(param);
-        scrptWebService.init("http://game-backend.example" + data["p"].ToString() + "/webservice", "YOUR_WEBSERVICE_KEY");
+        scrptWebService.init("https://game-backend.example" + data["p"].ToString() + "/webservice", "YOUR_WEBSERVICE_KEY");
         sPort = data["p"].ToString();
         scrptWebService.altSignIn(data["i"].ToString(), this, "PlayerLoggedIn");
     }
 
     public void jsSignIn(string _sId, string _sPort)
     {
-        scrptWebService.init("http://game-backend.example" + _sPort + "/webservice", "YOUR_WEBSERVICE_KEY");
+        scrptWebService.init("https://game-backend.example" + _sPort + "/webservice", "YOUR_WEBSERVICE_KEY");
         sPort = _sPort;
         scrptWebService.altSignIn(_sId, this, "PlayerLoggedIn");
     }

@@ -1,4 +1,10 @@
-// Stand-in for the game's web service: POST /webservice/{action}, users, sessions, plays and scores kept in memory.
+// Stand-in for the game's web service: POST /webservice/{action}, users, sessions, plays and scores kept in memory, and its TLS front.
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 
@@ -199,11 +205,61 @@ namespace GameServer
             return app;
         }
 
+        /// <summary>
+        /// The TLS front of https://game-backend.example: a proxy's CONNECT tunnel ends here in TLS, with a
+        /// certificate made for that host and written to the PEM file that clients trust; what comes
+        /// through goes on to the service.
+        /// </summary>
+        public static TcpListener StartTlsFront(WebApplication _app, string _sAddress, string _sCertFile)
+        {
+            CertificateRequest request = new CertificateRequest("CN=game-backend.example", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+            names.AddDnsName("game-backend.example");
+            request.CertificateExtensions.Add(names.Build());
+            X509Certificate2 cert = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+            File.WriteAllText(_sCertFile, cert.ExportCertificatePem());
+            Uri service = new Uri(_app.Urls.First());
+            TcpListener listener = new TcpListener(IPEndPoint.Parse(_sAddress));
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client = await listener.AcceptTcpClientAsync();
+                    _ = Task.Run(() => Tunnel(client, cert, service));
+                }
+            });
+            return listener;
+        }
+
+        private static async Task Tunnel(TcpClient _client, X509Certificate2 _cert, Uri _service)
+        {
+            using (_client)
+            using (TcpClient back = new TcpClient())
+            {
+                NetworkStream stream = _client.GetStream();
+                byte[] tByte = new byte[1];
+                // The CONNECT request ends with an empty line.
+                for (int iMatched = 0; iMatched < 4 && await stream.ReadAsync(tByte) == 1;)
+                {
+                    iMatched = tByte[0] == "\r\n\r\n"[iMatched] ? iMatched + 1 : tByte[0] == '\r' ? 1 : 0;
+                }
+                await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+                SslStream ssl = new SslStream(stream);
+                await ssl.AuthenticateAsServerAsync(_cert);
+                await back.ConnectAsync(_service.Host, _service.Port);
+                await Task.WhenAny(ssl.CopyToAsync(back.GetStream()), back.GetStream().CopyToAsync(ssl));
+            }
+        }
+
         public static void Main(string[] _tArgs)
         {
             WebApplication app = Build(_tArgs);
             app.Start();
+            string sCertFile = app.Configuration["cert"] ?? Path.Combine(Path.GetTempPath(), "game-backend.pem");
+            TcpListener front = StartTlsFront(app, app.Configuration["tls"] ?? "127.0.0.1:8091", sCertFile);
             Console.WriteLine("Game service stand-in listening on " + string.Join(", ", app.Urls));
+            Console.WriteLine("TLS front of https://game-backend.example on " + front.LocalEndpoint + ", its certificate in " + sCertFile);
             app.WaitForShutdown();
         }
     }

@@ -129,7 +129,7 @@ namespace Game.Tests
             Send("HighScore", "OnSelectionChange", "distance");
             Until(() => Get<GUI_HighScoreWindow>("HighScoreWindow").lblName.text != account.sName, 10, true);
 
-            GST_NetworkManager.scrptWebService.init("http://game-backend.example/webservice", "wrong key");
+            GST_NetworkManager.scrptWebService.init("https://game-backend.example/webservice", "wrong key");
             Send("HighScore", "OnSelectionChange", "score");
             Until(() => Named("Home2") != null, 10, true);
             Assert.Null(Named("HighScore"));

@@ -41,7 +41,7 @@ namespace Game.Tests
                 Assert.False((bool)Field(scrptForm, "bBlockedButton"));
             }
 
-            GST_NetworkManager.scrptWebService.init("http://game-backend.example/missing", "YOUR_WEBSERVICE_KEY");
+            GST_NetworkManager.scrptWebService.init("https://game-backend.example/missing", "YOUR_WEBSERVICE_KEY");
             Register(new[] { "bob@example.fr", "bob", "secret1", "secret1", "3", "5", "1990" });
             Assert.True((bool)Field(scrptForm, "bBlockedButton"));
             Until(() => scrptForm.lblError.text != string.Empty, 10, true);
@@ -67,7 +67,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 218, 122, 218, 243, 218, 243, 218 }, tRows.Select(r => (int)System.Math.Round(r.sprtBg.color.r * 255)));
             Assert.Equal(tRows[1].transform.localPosition.y - Get<UIGrid>("scrptGrid").cellHeight, tRows[2].transform.localPosition.y, 3);
 
-            GST_NetworkManager.scrptWebService.init("http://game-backend.example/webservice", "wrong key");
+            GST_NetworkManager.scrptWebService.init("https://game-backend.example/webservice", "wrong key");
             Send("HighScore", "OnHighScoreReceived", JsonMapper.ToObject("{\"status\":\"error\",\"error\":{\"type\":\"SecurityError\",\"infos\":{\"errors\":[\"key\"]}}}"));
             Assert.NotNull(Named("Home2"));
             Receiver scrptReceiver = new GameObject("Receiver").AddComponent<Receiver>();

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Facebook.Unity;
@@ -29,8 +30,14 @@ namespace Game.Tests
             WebApplication app = GameServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
             app.Start();
             sServer = app.Urls.First();
-            Environment.SetEnvironmentVariable("HTTP_PROXY", sServer);
+            string sCertFile = Path.Combine(Directory.CreateTempSubdirectory().FullName, "game-backend.pem");
+            Environment.SetEnvironmentVariable("HTTPS_PROXY", "http://" + GameServer.Program.StartTlsFront(app, "127.0.0.1:0", sCertFile).LocalEndpoint);
+            setenv("SSL_CERT_FILE", sCertFile, 1);
         }
+
+        /// <summary>The trusted certificates are read by native code, which doesn't see Environment.SetEnvironmentVariable.</summary>
+        [DllImport("libc")]
+        private static extern int setenv(string _sName, string _sValue, int _iOverwrite);
 
         /// <summary>A new launch; the saved prefs of the previous one are kept when asked.</summary>
         public static void Launch(bool _bKeepPrefs = false, int _iFps = 60)
