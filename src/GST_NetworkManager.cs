@@ -149,8 +149,10 @@ public class GST_NetworkManager : MonoBehaviour
     public void OnBillzUpdatedResponse(JsonData data)
     {
         int _iBillz = 0;
-        int.TryParse(data["data"]["billz"].ToString(), out _iBillz);
-        GST_StaticFunctions.GetDataManager().SetBillz(_iBillz);
+        if (data["status"].ToString() == "success" && int.TryParse(data["data"]["billz"].ToString(), out _iBillz))
+        {
+            GST_StaticFunctions.GetDataManager().SetBillz(_iBillz);
+        }
 
         if (goObjectCallBillzUpdate)
         {
@@ -180,7 +182,8 @@ public class GST_NetworkManager : MonoBehaviour
                        "date_of_birth(1i)", _sDateYear,
                        "date_of_birth(2i)", _sDateMonth,
                        "date_of_birth(3i)", _sDateDay,
-                       "civ", _sSex),
+                       "civ", _sSex,
+                       "sponsor", _sParrain),
              this, "RegisterResponseFromServer", 20f);
     }
 

@@ -97,7 +97,7 @@ public class InterstitialManager
 
 	/// <summary>
 	/// Each call makes a new ad; it is shown as soon as it loads, and the end callback fires when
-	/// it fails or is closed.
+	/// it fails or is closed, after which the ad is destroyed.
 	/// </summary>
 	private bool RequestInterstitial(int _location)
 	{
@@ -116,6 +116,7 @@ public class InterstitialManager
 
 	void OnAdFailedToLoad(object _sender, AdFailedToLoadEventArgs _args)
 	{
+		((InterstitialAd)_sender).Destroy();
 		if (m_EventInterstitialEnded != null)
 		{
 			m_EventInterstitialEnded();
@@ -127,6 +128,7 @@ public class InterstitialManager
 	}
 	void OnAdClosed(object _sender, System.EventArgs _args)
 	{
+		((InterstitialAd)_sender).Destroy();
 		if (m_EventInterstitialEnded != null)
 		{
 			m_EventInterstitialEnded();

@@ -48,6 +48,14 @@ namespace GoogleMobileAds.Api
             });
         }
 
+        /// <summary>Releases the ad: its handlers are dropped.</summary>
+        public void Destroy()
+        {
+            AdLoaded = null;
+            AdClosed = null;
+            AdFailedToLoad = null;
+        }
+
         public void Show()
         {
             Console.WriteLine("Interstitial ad " + sAdUnitId);
