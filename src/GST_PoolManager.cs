@@ -101,12 +101,7 @@ public class GST_PoolManager : MonoBehaviour
     {
         if (lAllListsAvailableObjects[_iType].Count == 0)
         {
-            FillAvailableList(lAllListsAvailableObjects[_iType],
-                                Mathf.Clamp(tiNbObjectInPool[_iType] / 4, 1, tiNbObjectInPool[_iType]),
-                                tObjects[_iType],
-                                _iType,
-                                true);
-
+            return GetObject((eObjectInPool)_iType);
         }
         AI_GameElement newObj = lAllListsAvailableObjects[_iType][0];
         lAllListsAvailableObjects[_iType].Remove(newObj);
