@@ -134,6 +134,7 @@ namespace UnityEngine
         {
             if (Values.TryGetValue(_sKey, out string s) && s == _sValue) return;
             Values[_sKey] = _sValue;
+            Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(FilePath, Values.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value)));
         }
     }
