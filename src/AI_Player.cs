@@ -14,7 +14,6 @@ public class AI_Player : MonoBehaviour
     private AI_SplineFollower scrptFollower;
     private GST_GameManager scrptGameManager;
     private bool bDriven;
-    private float fSpeed;
     #endregion
 
     #region Public Methods
@@ -64,9 +63,11 @@ public class AI_Player : MonoBehaviour
         GST_StaticFunctions.GetVariableStore().scrptBlockPlacer.PlayerReachedBlock(_scrptBlock);
     }
 
+    /// <summary>
+    /// Nothing here depends on the speed.
+    /// </summary>
     public void SpeedChanged(float _fSpeed)
     {
-        fSpeed = _fSpeed;
     }
     #endregion
 

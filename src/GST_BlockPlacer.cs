@@ -113,7 +113,7 @@ public class GST_BlockPlacer : MonoBehaviour
         {
             if (iPlaced >= _iNbObstacles)
             {
-                continue;
+                break;
             }
             for (int iTry = 0; iTry < 10; ++iTry)
             {
