@@ -89,7 +89,7 @@ public class GST_BlockPlacer : MonoBehaviour
         vNextPosition = iterator.GetPosition();
 
         scrptDifficultyManager.BlockCreated();
-        scrptDifficultyManager.UpdateBifficulty();
+        scrptDifficultyManager.UpdateDifficulty();
         int iNbObstacles = scrptDifficultyManager.GetNbObstaclesPerBlock(scrptBlock.blockType);
 
         int iNbCells = Mathf.FloorToInt(scrptBlock.GetSpline(null).Spline.Length / fCellLength);

@@ -72,7 +72,7 @@ public class GST_DifficultyManager : MonoBehaviour {
 	/// <summary>
 	/// Updates the difficulty.
 	/// </summary>
-	public void UpdateBifficulty ()
+	public void UpdateDifficulty ()
 	{
 		// Moves to the first entry whose iNbBlock is at least the created block count. Entries
 		// must be sorted by ascending iNbBlock, and the last one must cover every count reached,

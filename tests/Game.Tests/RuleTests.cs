@@ -127,7 +127,7 @@ namespace Game.Tests
             for (int iBlock = 1; iBlock <= 45; iBlock++)
             {
                 scrptDifficulty.BlockCreated();
-                scrptDifficulty.UpdateBifficulty();
+                scrptDifficulty.UpdateDifficulty();
                 int iExpected = iBlock <= 15 ? 0 : iBlock <= 25 ? 1 : iBlock <= 40 ? 2 : 3;
                 Assert.Equal(0, scrptDifficulty.GetNbObstaclesPerBlock(AdditionnalCollection.eBlockType.Intro));
                 Assert.Equal(iExpected, scrptDifficulty.GetNbObstaclesPerBlock(AdditionnalCollection.eBlockType.Straight));
