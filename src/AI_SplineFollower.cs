@@ -18,8 +18,8 @@ public class AI_SplineFollower : MonoBehaviour
     private float fCurPosition;
     private float fPrevPosition;
     private float fTotalDistance;
-    private float fSin1;
-    private float fUp;
+    private float fDistanceThird;
+    private float fDistanceTwoThirds;
     BaseSpline.SplineIterator splineIterator;
 
     public Ease.Easing easing = Ease.Easing.Linear;
@@ -59,10 +59,10 @@ public class AI_SplineFollower : MonoBehaviour
         if (_bNewGame)
         {
             fTotalDistance = 0;
-            // fSin1 plus fUp always equals fTotalDistance; Follow checks that sum to detect
-            // outside tampering with the distance.
-            fSin1 = fTotalDistance / 3;
-            fUp = 2 * (fTotalDistance / 3);
+            // fDistanceThird plus fDistanceTwoThirds always equals fTotalDistance; Follow checks that
+            // sum to detect outside tampering with the distance.
+            fDistanceThird = fTotalDistance / 3;
+            fDistanceTwoThirds = 2 * (fTotalDistance / 3);
         }
         GetComponent<Collider>().enabled = true;
         GetComponent<Collider>().isTrigger = true;
@@ -234,14 +234,14 @@ public class AI_SplineFollower : MonoBehaviour
 
                 // If the split values no longer add up to the total within 1 unit, the distance is
                 // discarded.
-                if (Mathf.Abs(fTotalDistance - (fSin1 + fUp)) > 1.0f)
+                if (Mathf.Abs(fTotalDistance - (fDistanceThird + fDistanceTwoThirds)) > 1.0f)
                 {
                     fTotalDistance = 0;
                 }
 
             fTotalDistance += fCurPosition - fPrevPosition;
-            fSin1 = fTotalDistance / 3;
-            fUp = 2 * (fTotalDistance / 3);
+            fDistanceThird = fTotalDistance / 3;
+            fDistanceTwoThirds = 2 * (fTotalDistance / 3);
 
             fPrevPosition = fCurPosition;
             

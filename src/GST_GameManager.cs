@@ -56,16 +56,16 @@ public class GST_GameManager : IgnoreTimeScale {
 	
 	
 	// Pour la barre des pièces
-	float fSin1 = 0.0f;
-	float fUp = 0.0f;
+	float fCoinsThird = 0.0f;
+	float fCoinsTwoThirds = 0.0f;
 	// Pour la barre des NO NOS
-	float fSin2 = 0.0f;
-	float fUp1 = 0.0f;
+	float fNonosThird = 0.0f;
+	float fNonosTwoThirds = 0.0f;
 
     int iCoinsBoostMultiplier = 1;
     int iNonosBoostMultiplier = 1;
 
-    float lLastBonusTimeTaken = 0.0f;
+    float fLastBonusTimeTaken = 0.0f;
     int iCurBonusSoundIndice = 0;
 
     GoogleAnalyticsV3 scrptGA = null;
@@ -269,7 +269,7 @@ public class GST_GameManager : IgnoreTimeScale {
 
                 // Coins picked up less than 0.2 s apart step through the sound list up to index 4,
                 // so sBonusSoundNames needs at least 5 entries.
-                if (Time.time - lLastBonusTimeTaken < 0.2f)
+                if (Time.time - fLastBonusTimeTaken < 0.2f)
                 {
                     iCurBonusSoundIndice = Mathf.Clamp(iCurBonusSoundIndice + 1, 0, 4);
                 }
@@ -278,12 +278,12 @@ public class GST_GameManager : IgnoreTimeScale {
                     iCurBonusSoundIndice = 0;
                 }
 
-                lLastBonusTimeTaken = Time.time;
+                fLastBonusTimeTaken = Time.time;
                 scrptSound.PlaySound(sBonusSoundNames[iCurBonusSoundIndice],.3f);
 				
-				// fSin1 + fUp always equals iNbCoins (n/3 + 2n/3). If they differ by more than 1,
-				// the count restarts from 0.
-				if ((Mathf.Abs(iNbCoins - (fSin1 + fUp)) > 1.0f))
+				// fCoinsThird + fCoinsTwoThirds always equals iNbCoins (n/3 + 2n/3). If they differ
+				// by more than 1, the count restarts from 0.
+				if ((Mathf.Abs(iNbCoins - (fCoinsThird + fCoinsTwoThirds)) > 1.0f))
 				{
 					iNbCoins = 0;
 				}
@@ -291,22 +291,22 @@ public class GST_GameManager : IgnoreTimeScale {
 				// A single pickup adds at most 2. A value of 3 with the x2 boost still adds 2, and
 				// negative results add 0.
 				iNbCoins += Mathf.Clamp(_scrptBonus.iBonusValue * iCoinsBoostMultiplier,0,2);
-				fSin1 = iNbCoins/3.0f;
-				fUp = 2.0f * (iNbCoins/3.0f);
+				fCoinsThird = iNbCoins/3.0f;
+				fCoinsTwoThirds = 2.0f * (iNbCoins/3.0f);
 				scrptInGameMenu.SetCoinsAmount(iNbCoins);
 				break;
 			
 			case AdditionnalCollection.eBonusType.Nonos :
 				scrptSound.PlaySound("gamePlay_nonos",.3f);
-				// Same consistency check as for coins, using fSin2 + fUp1.
-				if ((Mathf.Abs(iNbNonos - (fSin2 + fUp1)) > 1.0f))
+				// Same consistency check as for coins, using fNonosThird + fNonosTwoThirds.
+				if ((Mathf.Abs(iNbNonos - (fNonosThird + fNonosTwoThirds)) > 1.0f))
 				{
 					iNbNonos = 0;
 				}
 				
 				iNbNonos += Mathf.Clamp(_scrptBonus.iBonusValue * iNonosBoostMultiplier,0,2);
-				fSin2 = iNbNonos/3.0f;
-				fUp1 = 2.0f * (iNbNonos/3.0f);
+				fNonosThird = iNbNonos/3.0f;
+				fNonosTwoThirds = 2.0f * (iNbNonos/3.0f);
 				break;
 							
 		}
@@ -342,11 +342,11 @@ public class GST_GameManager : IgnoreTimeScale {
         iNbNonos = 0;
 		iNbCoins = 0;
 		
-		// fSin2 and fUp1 are not reset here. After iNbNonos goes to 0 they differ by more than 1
-		// once the previous run reached 2 or more, so the first nono pickup takes the reset
-		// branch.
-		fSin1 = 0.0f;
-		fUp = 0.0f;
+		// fNonosThird and fNonosTwoThirds are not reset here. After iNbNonos goes to 0 they differ
+		// by more than 1 once the previous run reached 2 or more, so the first nono pickup takes
+		// the reset branch.
+		fCoinsThird = 0.0f;
+		fCoinsTwoThirds = 0.0f;
 		
 		// Distance
 		iTotalDistance = 0;

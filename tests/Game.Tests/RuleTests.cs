@@ -101,12 +101,12 @@ namespace Game.Tests
             scrptGame.AddBonus(Bonus(0, AdditionnalCollection.eBonusType.Coins));
             Assert.Equal(0, Field(scrptGame, "iCurBonusSoundIndice"));
 
-            SetField(scrptGame, "fSin1", 10f);
+            SetField(scrptGame, "fCoinsThird", 10f);
             scrptGame.AddBonus(Bonus(1, AdditionnalCollection.eBonusType.Coins));
             Assert.Equal("X1", lblCoins.text);
             scrptGame.AddBonus(Bonus(2, AdditionnalCollection.eBonusType.Nonos));
             scrptGame.AddBonus(Bonus(2, AdditionnalCollection.eBonusType.Nonos));
-            SetField(scrptGame, "fUp1", 0f);
+            SetField(scrptGame, "fNonosTwoThirds", 0f);
             scrptGame.AddBonus(Bonus(1, AdditionnalCollection.eBonusType.Nonos));
             Assert.Equal(1, Field(scrptGame, "iNbNonos"));
 
