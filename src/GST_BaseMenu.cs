@@ -21,7 +21,7 @@ public class GST_BaseMenu : IgnoreTimeScale
         // Creates the root only when none is tagged yet; if one exists, goRoot becomes that root.
         if(GameObject.FindGameObjectWithTag("GUIRoot") == null)
         {
-            goRoot = Instantiate(goRoot) as GameObject;
+            goRoot = Instantiate(goRoot);
         }
         else
         {
@@ -71,13 +71,13 @@ public class GST_BaseMenu : IgnoreTimeScale
 
     public void FadeToBlack(float _fDurationStay, float _fDurationOut)
     {
-        TWEAK_FadeToBlack scrptFade = Instantiate(scrptFadeToBlackPrefab) as TWEAK_FadeToBlack;
+        TWEAK_FadeToBlack scrptFade = Instantiate(scrptFadeToBlackPrefab);
         scrptFade.FadeOut(_fDurationStay, _fDurationOut);
     }
 
     public void FadeToBlack(float _fDurationIn, float _fDurationStay, float _fDurationOut)
     {
-        TWEAK_FadeToBlack scrptFade = Instantiate(scrptFadeToBlackPrefab) as TWEAK_FadeToBlack;
+        TWEAK_FadeToBlack scrptFade = Instantiate(scrptFadeToBlackPrefab);
         scrptFade.Fade(_fDurationIn, _fDurationStay, _fDurationOut);
     }
 }

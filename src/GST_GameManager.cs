@@ -173,7 +173,7 @@ public class GST_GameManager : IgnoreTimeScale {
 	/// </summary>
 	void CreatePlayer ()
 	{
-		goPlayer = Instantiate(goPlayerToInstantiate) as GameObject;
+		goPlayer = Instantiate(goPlayerToInstantiate);
 		scrptPlayer = goPlayer.GetComponent<AI_Player>();
 		scrptVariableStore.scrptPlayer = scrptPlayer;
 		scrptPlayer.InitPlayer();
@@ -316,7 +316,7 @@ public class GST_GameManager : IgnoreTimeScale {
 	{
 		
 		// Example: 10 coins, 5 nonos and 1000 distance give 9 + 5.5 + 95 = 109.5, floored to 109.
-		iScore = Mathf.FloorToInt((float)iNbCoins * 0.9f + (float)iNbNonos * 1.1f + (float)iTotalDistance * 0.95f / 10.0f);
+		iScore = Mathf.FloorToInt(iNbCoins * 0.9f + iNbNonos * 1.1f + iTotalDistance * 0.95f / 10.0f);
 		
 		return iScore;
 	}

@@ -59,7 +59,7 @@ public class GST_PoolManager : MonoBehaviour
         for (int i = 0; i < _iNbObj; ++i)
         {
             
-            newObjectToInstantiate = (AI_GameElement)GameObject.Instantiate(_goObjToInstantiate);
+            newObjectToInstantiate = GameObject.Instantiate(_goObjToInstantiate);
             _lListToFill.Add(newObjectToInstantiate);
             newObjectToInstantiate.name = _goObjToInstantiate.name + "_" + (_lListToFill.Count + lAllListsUnAvailableObjects[_iType].Count);
             newObjectToInstantiate.type = _iType;

@@ -160,8 +160,8 @@ public class GUI_HUD : GUI_Base
 
         foreach (AI_Boost scrptBoostTemp in lBoosts)
         {
-            goBtnInst = GameObject.Instantiate(goBtnIconeBoostPrefab) as GameObject;
-            scrptBoostIconeCreated = (TWEAK_BoostIcone)goBtnInst.GetComponent<TWEAK_BoostIcone>();
+            goBtnInst = GameObject.Instantiate(goBtnIconeBoostPrefab);
+            scrptBoostIconeCreated = goBtnInst.GetComponent<TWEAK_BoostIcone>();
             scrptBoostIconeCreated.scrptBoost = scrptBoostTemp;
             scrptBoostIconeCreated.Unused();
             lBoostIcone.Add(scrptBoostIconeCreated);

@@ -280,7 +280,7 @@ public class GUI_HighScore : GUI_Base
     {
         // Every row is recorded in dHighScoreWindows so that ClearScrollView can destroy it on the
         // next load.
-        GameObject goHighScoreInst = Instantiate(goHighScoreWindowPrefab) as GameObject;
+        GameObject goHighScoreInst = Instantiate(goHighScoreWindowPrefab);
         GUI_HighScoreWindow scrptHighScoreWindow = goHighScoreInst.GetComponent<GUI_HighScoreWindow>();
         dHighScoreWindows.Add(_scrptHighScore.sId, scrptHighScoreWindow);
 

@@ -71,10 +71,10 @@ public class InterstitialManager
 		int iCompteurMenu = EncryptedPlayerPrefs.GetInt("ShowInterstitial" + _location.ToString(), 0);
 		// LaunchPage is skipped the first time and shown every time after that, since its counter
 		// is never reset.
-		bool bIsMenu = ((int)_location == (int)(Location.LaunchPage) && iCompteurMenu >= 1);
+		bool bIsMenu = (_location == Location.LaunchPage && iCompteurMenu >= 1);
 		// PlayAgain is shown on every third call: counter 0 and 1 are skipped, and 2 shows and
 		// resets.
-		bool bIsCGame = ((int)_location == (int)(Location.PlayAgain) && iCompteurMenu >= 2);
+		bool bIsCGame = (_location == Location.PlayAgain && iCompteurMenu >= 2);
 		if (bIsMenu || bIsCGame)
 		{
 			if (_location == Location.PlayAgain)

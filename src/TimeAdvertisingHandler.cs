@@ -36,7 +36,6 @@ public class TimeAdvertisingHandler : AdvertisingHandler
 
         // File time counts 100 ns ticks, so 10,000,000 ticks make one second; the integer division
         // drops fractions.
-        float secondsBetweenTime = (float)(deltatime / 10000000);
-        return secondsBetweenTime;
+        return deltatime / TimeSpan.TicksPerSecond;
     }
 }
