@@ -17,12 +17,9 @@ public class GST_MalusStore : MonoBehaviour {
     private void ComputeMalusArray()
     {
         tMalusList = new AdditionnalCollection.MalusStoreArray[iNbCombinationPerDifficulty * fDifficulty.Length];
-        List<AI_Malus> l11 = GetMalusByWidthAndHeight(1, 1, 0, 2);
-        List<AI_Malus> l22 = GetMalusByWidthAndHeight(2, 2, 0, 2);
-        List<AI_Malus> l33 = GetMalusByWidthAndHeight(3, 3, 0, 2);
-        int l11C = l11.Count;
-        int l22C = l22.Count;
-        int l33C = l33.Count;
+        List<AI_Malus> lMalus1X1 = GetMalusByWidthAndHeight(1, 1, 0, 2);
+        List<AI_Malus> lMalus2X2 = GetMalusByWidthAndHeight(2, 2, 0, 2);
+        List<AI_Malus> lMalus3X3 = GetMalusByWidthAndHeight(3, 3, 0, 2);
 
         int nbMalus1X1;
         int nbMalus2X2;
@@ -45,19 +42,19 @@ public class GST_MalusStore : MonoBehaviour {
                
                 for (int k = 0; k < nbMalus1X1; ++k)
                 {
-                    tMalusList[idx].malus[c] = l11[Random.Range(0, l11C)];
+                    tMalusList[idx].malus[c] = lMalus1X1[Random.Range(0, lMalus1X1.Count)];
                     c++;
                 }
 
                 for (int k = 0; k < nbMalus2X2; ++k)
                 {
-                    tMalusList[idx].malus[c] = l22[Random.Range(0, l22C)];
+                    tMalusList[idx].malus[c] = lMalus2X2[Random.Range(0, lMalus2X2.Count)];
                     c++;
                 }
 
                 for (int k = 0; k < nbMalus3X3; ++k)
                 {
-                    tMalusList[idx].malus[c] = l33[Random.Range(0, l33C)];
+                    tMalusList[idx].malus[c] = lMalus3X3[Random.Range(0, lMalus3X3.Count)];
                     c++;
                 }
 

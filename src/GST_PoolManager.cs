@@ -30,22 +30,17 @@ public class GST_PoolManager : MonoBehaviour
         hshTagId = new Hashtable();
         lAllListsAvailableObjects = new List<List<AI_GameElement>>();
         lAllListsUnAvailableObjects = new List<List<AI_GameElement>>();
-        int nbHorde = tObjects.Length;
-        List<AI_GameElement> lList = null ;
-        List<AI_GameElement> lList2 = null;
-        for (int i = 0; i < nbHorde; ++i)
+        for (int i = 0; i < tObjects.Length; ++i)
         {
-            lList = new List<AI_GameElement>();
-            lList2 = new List<AI_GameElement>();
-            FillArrayList(lList, lList2, tiNbObjectInPool[i], tObjects[i], i);
+            FillArrayList(new List<AI_GameElement>(), new List<AI_GameElement>(), tiNbObjectInPool[i], tObjects[i], i);
         }
 
     }
 
-    void FillArrayList(List<AI_GameElement> _lListToFill, List<AI_GameElement> _lListUnvailable, int _iNbObj, AI_GameElement _goObjToInstantiate, int _iType)
+    void FillArrayList(List<AI_GameElement> _lListToFill, List<AI_GameElement> _lListUnavailable, int _iNbObj, AI_GameElement _goObjToInstantiate, int _iType)
     {
         lAllListsAvailableObjects.Add(_lListToFill);
-        lAllListsUnAvailableObjects.Add(_lListUnvailable);
+        lAllListsUnAvailableObjects.Add(_lListUnavailable);
         FillAvailableList(_lListToFill, _iNbObj, _goObjToInstantiate, _iType, false);
     }
 

@@ -106,8 +106,8 @@ public class GUI_HighScore : GUI_Base
             Color colBg2 = new Color(243.0f / 255.0f, 138.0f / 255.0f, 39.0f / 255.0f);
             Color colBg3 = new Color(122.0f / 255.0f, 166.0f / 255.0f, 61.0f / 255.0f);
 
-            Color colLabel1 = new Color(255.0f / 255.0f, 255.0f / 255.0f, 255.0f / 255.0f);
-            Color colLabel2 = new Color(255.0f / 255.0f, 255.0f / 255.0f, 255.0f / 255.0f);
+            Color colLabel1 = Color.white;
+            Color colLabel2 = Color.white;
 
             ClearScrollView();
 

@@ -101,7 +101,6 @@ public class InterstitialManager
 	/// </summary>
 	private bool RequestInterstitial(int _location)
 	{
-		string strInterstitialAd = m_InterstitialNames[_location];
 		AdRequest request = new AdRequest.Builder().Build();
 
 		InterstitialAd interstitial = new InterstitialAd(m_InterstitialNames[_location]);
