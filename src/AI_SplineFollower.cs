@@ -79,11 +79,11 @@ public class AI_SplineFollower : MonoBehaviour
         fPrevPosition = fCurPosition;
     }
 
-    public void SetSpline(BezierSplineComponent tmpSplineComponent)
+    public void SetSpline(BezierSplineComponent _scrptSpline)
     {
-        if (tmpSplineComponent != scrptCurSpline)
+        if (_scrptSpline != scrptCurSpline)
         {
-            scrptCurSpline = tmpSplineComponent;
+            scrptCurSpline = _scrptSpline;
             splineIterator = scrptCurSpline.Spline.GetIterator();
             splineIterator.SetTransform(scrptCurSpline.transform);
         }
@@ -113,16 +113,16 @@ public class AI_SplineFollower : MonoBehaviour
                 
         if(newSpline != scrptCurSpline)
         {
-            BaseSpline.SplineIterator tmpSpline = newSpline.Spline.GetIterator();
-            tmpSpline.SetTransform(newSpline.transform);
+            BaseSpline.SplineIterator newSplineIterator = newSpline.Spline.GetIterator();
+            newSplineIterator.SetTransform(newSpline.transform);
             float fLength = newSpline.Spline.Length;
             // Keeps the same fraction of the lane: at 30 of 60 on the old spline, a 70-long spline
             // gives 35.
             float fPosition = fCurPosition / fPrevSplineLength * newSpline.Spline.Length;            
-            tmpSpline.SetOffset(Ease.EaseByType(Ease.Easing.Linear, 0, fLength, fPosition / fLength));
+            newSplineIterator.SetOffset(Ease.EaseByType(Ease.Easing.Linear, 0, fLength, fPosition / fLength));
             // Squared distance is compared with fSplineWidth directly, so fSplineWidth is in
             // squared units.
-            if (Vector3.SqrMagnitude(trsfCur.position - tmpSpline.GetPosition()) < fSplineWidth)
+            if (Vector3.SqrMagnitude(trsfCur.position - newSplineIterator.GetPosition()) < fSplineWidth)
             {
                 scrptCurSpline = newSpline;
                 splineIterator = scrptCurSpline.Spline.GetIterator();

@@ -41,7 +41,7 @@ public class GST_Benchmark : MonoBehaviour
 
     private bool bIsPredefinedBench;
 
-    private enum iCullingDistanceMode
+    private enum eCullingDistanceMode
     {
         Medium,
         High
@@ -101,9 +101,9 @@ public class GST_Benchmark : MonoBehaviour
     /// <summary>
     /// Levels 2 to 4 use 10 more when going up than when going down; level 4 also ends the climb.
     /// </summary>
-    private void IncreaseQuality(int iQuality, bool _bIncrease)
+    private void IncreaseQuality(int _iQuality, bool _bIncrease)
     {
-		switch(iQuality)
+		switch(_iQuality)
         {
             case 4:
                 if (_bIncrease)

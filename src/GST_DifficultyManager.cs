@@ -102,23 +102,23 @@ public class GST_DifficultyManager : MonoBehaviour {
 	int GetDifficulty()
 	{
 		// The integer overload excludes the upper bound, so the roll is 0 to 100 inclusive.
-		int _iRandom = Random.Range(0,101);
+		int iRandom = Random.Range(0,101);
 		
-		int _iOldMax = 0;
+		int iOldMax = 0;
 		
-		int _i = 0, _iCurMax = 0;
+		int iIdx = 0, iCurMax = 0;
 		
-		foreach(int _iDifficulty in tiCurDifficultyBlock)
+		foreach(int iWeight in tiCurDifficultyBlock)
 		{
 			// The weights add up cumulatively. With weights {50,30,20}, rolls 0-50 give 0, 51-80
 			// give 1 and 81-100 give 2.
-			_iCurMax = _iDifficulty+_iOldMax;
+			iCurMax = iWeight+iOldMax;
 			
-			if (_iRandom <= _iCurMax)
-				return _i;
+			if (iRandom <= iCurMax)
+				return iIdx;
 			
-			_i++;
-			_iOldMax = _iCurMax;	
+			iIdx++;
+			iOldMax = iCurMax;	
 		}
 		
 		// Reached when the weights sum below the roll, or when the array is empty.

@@ -148,10 +148,10 @@ public class GST_NetworkManager : MonoBehaviour
 
     public void OnBillzUpdatedResponse(JsonData data)
     {
-        int _iBillz = 0;
-        if (data["status"].ToString() == "success" && int.TryParse(data["data"]["billz"].ToString(), out _iBillz))
+        int iBillz = 0;
+        if (data["status"].ToString() == "success" && int.TryParse(data["data"]["billz"].ToString(), out iBillz))
         {
-            GST_StaticFunctions.GetDataManager().SetBillz(_iBillz);
+            GST_StaticFunctions.GetDataManager().SetBillz(iBillz);
         }
 
         if (goObjectCallBillzUpdate)

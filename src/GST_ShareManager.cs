@@ -99,13 +99,13 @@ public class GST_ShareManager : MonoBehaviour {
 
     IEnumerator SendScore()
     {
-        WWW _score_request = new WWW("https://scores.example/jeux-template/m/submitscore_encrypted.php?uid=" + AccessToken.CurrentAccessToken.UserId + "&eog=1&sco=tlx_" + ((int)GST_StaticFunctions.GetVariableStore().scrptPlayer.GetTotalDistance()).ToString());
-        Debug.Log("Sending "+_score_request.url);
-        yield return _score_request;
-        if ((_score_request.error != null) && (_score_request.error != string.Empty)) {
-            Debug.Log(_score_request.error);
+        WWW wwwScoreRequest = new WWW("https://scores.example/jeux-template/m/submitscore_encrypted.php?uid=" + AccessToken.CurrentAccessToken.UserId + "&eog=1&sco=tlx_" + ((int)GST_StaticFunctions.GetVariableStore().scrptPlayer.GetTotalDistance()).ToString());
+        Debug.Log("Sending "+wwwScoreRequest.url);
+        yield return wwwScoreRequest;
+        if ((wwwScoreRequest.error != null) && (wwwScoreRequest.error != string.Empty)) {
+            Debug.Log(wwwScoreRequest.error);
         }else {
-          Debug.Log(_score_request.text);
+          Debug.Log(wwwScoreRequest.text);
         }
     }
 

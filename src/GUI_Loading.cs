@@ -11,12 +11,12 @@ public class GUI_Loading : GUI_Base
     /// </summary>
     public void StartLoading()
     {
-        foreach (TWEAK_Scale tTweak in tTweakScale)
-            tTweak.Scale();
+        foreach (TWEAK_Scale scrptScale in tTweakScale)
+            scrptScale.Scale();
 
-        foreach (TWEAK_TweenActivator scrpt in tTweenActivator)
+        foreach (TWEAK_TweenActivator scrptTweenActivator in tTweenActivator)
         {
-            scrpt.ResetTweens();
+            scrptTweenActivator.ResetTweens();
         }
 
     }

@@ -71,11 +71,11 @@ public class InterstitialManager
 		int iCompteurMenu = EncryptedPlayerPrefs.GetInt("ShowInterstitial" + _location.ToString(), 0);
 		// LaunchPage is skipped the first time and shown every time after that, since its counter
 		// is never reset.
-		bool bIsMenu = (_location == Location.LaunchPage && iCompteurMenu >= 1);
+		bool bShowLaunchPage = (_location == Location.LaunchPage && iCompteurMenu >= 1);
 		// PlayAgain is shown on every third call: counter 0 and 1 are skipped, and 2 shows and
 		// resets.
-		bool bIsCGame = (_location == Location.PlayAgain && iCompteurMenu >= 2);
-		if (bIsMenu || bIsCGame)
+		bool bShowPlayAgain = (_location == Location.PlayAgain && iCompteurMenu >= 2);
+		if (bShowLaunchPage || bShowPlayAgain)
 		{
 			if (_location == Location.PlayAgain)
 			{
